@@ -44,7 +44,8 @@ public class ATB_Gear : MonoBehaviour {
     #region SETUP
 
     public void Setup() {
-
+        rend.sprite = sprite;
+        bgRend.sprite = bgSprite;
     }
 
     #endregion

@@ -34,7 +34,7 @@ public static class FOX
 	// TOOL METHODS
 	public static int RollDice (int _d)
 	{
-		return _d;
+		return Random.Range (1, _d + 1);
 	}
 
 	#region DEBUG STATIC METHODS

@@ -493,6 +493,8 @@ public class HAD_Creature : MonoBehaviour
         hp -= damageTotal;
         if (hp < 0) { hp = 0; }
 
+        damageTextSO.Create(damageTotal.ToString(), mainRB.transform.position + Vector3.up * height, isPlayer ? Color.red : Color.white, mainRB.linearVelocity);
+
         if (isPlayer)
         {
             player.UpdateUIGauges();
