@@ -30,6 +30,7 @@ public static class DemoScene
         Random.InitState(seed);
         foreach (int layer in new[] { InventoryLayer, ButtonLayer, ItemLayer })
             for (int other = 0; other < 32; other++) Physics.IgnoreLayerCollision(layer, other);
+        Physics.IgnoreLayerCollision(PickupLayer, PlayerLayer);
 
         links = ScriptableObject.CreateInstance<SO_ExternalLinks>();
         links.inventoryItemBGMaterial = new Material { name = "ItemBG" };
@@ -124,7 +125,7 @@ public static class DemoScene
         // PLAYER
         GameObject body = Make("Player", null, Vector3.zero, PlayerLayer);
         Rigidbody rb = body.AddComponent<Rigidbody>();
-        Box(body, new Vector3(0, 1, 0), new Vector3(0.5f, 1.2f, 0.5f));
+        Box(body, new Vector3(0, 1.1f, 0), new Vector3(0.5f, 1, 0.5f));
         HAD_Creature creature = body.AddComponent<HAD_Creature>();
         DFF_Creature_Legs legs = body.AddComponent<DFF_Creature_Legs>();
         DFF_Player player = body.AddComponent<DFF_Player>();
@@ -203,6 +204,7 @@ public static class DemoScene
         player.uiStaminaTrans = Make("StaminaBar", rig, new Vector3(-0.6f, -0.55f, 1)).transform;
         player.uiAimDotGO = Make("AimDot", rig, new Vector3(0, 0, 1));
         player.uiPickupTextGO = Make("PickupPrompt", rig, new Vector3(0, -0.1f, 1));
+        player.uiPickupTextGO.SetActive(false);
         player.hitEffectRendS = new[] { Overlay("HitEffectA", rig), Overlay("HitEffectB", rig) };
         player.hitEffectPowerS = new float[2];
         player.creature = creature;
@@ -239,7 +241,7 @@ public static class DemoScene
         ATB_Pickup pickup = worldItem.pickup;
         pickup.isWorldItem = true;
         pickup.mainTrans.parent = null;
-        pickup.mainTrans.position = new Vector3(0, 0.15f, 4);
+        pickup.mainTrans.position = new Vector3(0, 0.15f, 6.3f);
         worldItem.mainTrans.parent = pickup.mainTrans;
         worldItem.gameObject.SetActive(false);
         pickup.gameObject.SetActive(true);

@@ -61,7 +61,7 @@ public static class Program
         {
             HAD_Creature c = player.creature;
             Vector3 look = player.mainTrans.eulerAngles;
-            Console.WriteLine($"player at {c.mainRB.position}, yaw {look.y:F1}, pitch {(look.x > 180 ? look.x - 360 : look.x):F1}, {(player.legs.IsOnGround() ? "on ground" : "in air")}");
+            Console.WriteLine($"player at {c.mainRB.position}, yaw {look.y:F1} (body {c.mainTrans.eulerAngles.y:F1}), pitch {(look.x > 180 ? look.x - 360 : look.x):F1}, {(player.legs.IsOnGround() ? "on ground" : "in air")}");
             Console.WriteLine($"HP {c.hp:F0}/{c.hpMax:F0} (bar {player.uiHPTrans.localScale.x:F2}), stamina {c.stamina:F1}/{c.staminaMax:F0} (bar {player.uiStaminaTrans.localScale.x:F2})");
             Console.WriteLine($"cursor {Cursor.lockState}, aim dot {On(player.uiAimDotGO.activeSelf)}, pickup prompt {On(player.uiPickupTextGO.activeSelf)}, inventory {(links.isInventorySYSActive ? "open" : "closed")}");
             ATB_InventorySYS inv = player.inventorySYS;
@@ -90,7 +90,7 @@ public static class Program
         foreach (ATB_Text_Data text in DemoScene.texts.textDataFP.activeS.Where(t => t != null))
             Console.WriteLine($"text \"{text.text.text}\" at {text.trans.position}, scale {text.trans.localScale.x:F2}, life {text.lifeTime:F2}");
         foreach (HAD_Creature enemy in UnityEngine.Object.FindObjectsByType<HAD_Creature>(FindObjectsSortMode.None).Where(e => !e.isPlayer))
-            Console.WriteLine($"enemy {enemy.name}: hp {enemy.hp:F0}, {(enemy.isDead ? "dead" : enemy.enemyMove.moveState.ToString())}, distance {(player == null ? 0 : Vector3.Distance(enemy.mainRB.position, player.creature.mainRB.position)):F1}");
+            Console.WriteLine($"enemy {enemy.name}: hp {enemy.hp:F0}, {(enemy.isDead ? "dead" : enemy.enemyMove.moveState.ToString())}, at {enemy.mainRB.position}, distance {(player == null ? 0 : Vector3.Distance(enemy.mainRB.position, player.creature.mainRB.position)):F1}");
         foreach (ATB_Pickup pickup in UnityEngine.Object.FindObjectsByType<ATB_Pickup>(FindObjectsSortMode.None))
             Console.WriteLine($"pickup {pickup.name} at {pickup.mainTrans.position}");
         if (links.cabAIGM != null)
