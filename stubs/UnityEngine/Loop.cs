@@ -32,7 +32,7 @@ namespace UnityEngine
             activeScene = pendingScene = -1;
             running = quitRequested = false;
             loading = 0;
-            Time.time = 0; Time.frameCount = 0;
+            Time.time = Time.fixedTime = 0; Time.frameCount = 0;
             Physics.contacts.Clear();
             Animator.pending.Clear();
             InputSystem.InputSystem.Reset();
