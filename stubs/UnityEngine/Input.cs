@@ -86,7 +86,7 @@ namespace UnityEngine.InputSystem
         readonly ButtonControl control;
         public string name { get; }
         public bool enabled { get; private set; }
-        public event Action<CallbackContext> started, performed, canceled;
+        public event Action<CallbackContext> started, canceled;
 
         public InputAction(string name = null, string binding = null)
         {
@@ -101,7 +101,7 @@ namespace UnityEngine.InputSystem
         internal void Tick()
         {
             if (!enabled) return;
-            if (control.wasPressedThisFrame) { Fire(started); Fire(performed); }
+            if (control.wasPressedThisFrame) Fire(started);
             if (control.wasReleasedThisFrame) Fire(canceled);
         }
 

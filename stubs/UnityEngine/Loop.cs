@@ -32,7 +32,7 @@ namespace UnityEngine
             activeScene = pendingScene = -1;
             running = quitRequested = false;
             loading = 0;
-            Time.time = Time.fixedTime = 0; Time.frameCount = 0;
+            Time.time = Time.fixedTime = 0;
             Physics.contacts.Clear();
             Animator.pending.Clear();
             InputSystem.InputSystem.Reset();
@@ -79,7 +79,6 @@ namespace UnityEngine
         public static void Frame()
         {
             if (pendingScene >= 0) Load(pendingScene);
-            Time.frameCount++;
             Time.time += Time.frameDeltaTime;
             InputSystem.InputSystem.Update();
             foreach (MonoBehaviour mb in Scripts())
@@ -173,7 +172,6 @@ namespace UnityEngine
         internal static float frameDeltaTime = 0.02f;
         public static float time { get; internal set; }
         public static float fixedTime { get; internal set; }
-        public static int frameCount { get; internal set; }
         public static float fixedDeltaTime => 0.02f;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDeltaTime;
     }

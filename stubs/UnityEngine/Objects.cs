@@ -81,7 +81,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public T GetComponentInChildren<T>() => GetComponent<T>() is T t && t != null ? t : transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(c => c != null);
     }
 
     public class Component : Object
@@ -129,9 +128,6 @@ namespace UnityEngine
         public Vector3 localPosition;
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
-
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
 
         /// <summary>Assigning a parent keeps the world pose, as in Unity.</summary>
         public Transform parent { get => parentTransform; set => SetParent(value); }

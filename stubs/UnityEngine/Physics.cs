@@ -28,12 +28,10 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Rigidbody rigidbody => collider?.attachedRigidbody;
-        public Transform transform => collider?.transform;
     }
 
     public struct ContactPoint
     {
-        public Collider thisCollider { get; internal set; }
         public Collider otherCollider { get; internal set; }
     }
 
@@ -41,7 +39,6 @@ namespace UnityEngine
     {
         internal ContactPoint contact;
         public Collider collider => contact.otherCollider;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
         public ContactPoint GetContact(int index) => contact;
     }
 
@@ -196,7 +193,7 @@ namespace UnityEngine
         {
             if (self == null) return;
             GameObject target = self.attachedRigidbody?.gameObject ?? self.gameObject;
-            EngineHost.SendMessage(target, message, new Collision { contact = new ContactPoint { thisCollider = self, otherCollider = other } }, true);
+            EngineHost.SendMessage(target, message, new Collision { contact = new ContactPoint { otherCollider = other } }, true);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask) => Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
