@@ -154,4 +154,22 @@ public class RuleTests
         Assert.Equal(DemoScene.shield, drops.Single().draggable.itemSO);
         Assert.Equal(new Vector3(2, 1, 2), drops.Single().mainTrans.position);
     }
+
+    [Fact]
+    public void CombatTurnsToThePlayerBacksOffWhenCloseAndAvoidsOtherEnemies()
+    {
+        HAD_Enemy_Move move = Enemy.enemyMove;
+        move.moveRandomness = move.moveRandomStop = 0;
+        Player.mainRB.position = new Vector3(0, 0, 15);
+        Frames(3);
+        Assert.Equal(HAD_Enemy_Move.MoveState.Combat, move.moveState);
+        Assert.True(move.movementStick.z > 0.1f);
+        Frames(30);
+        Vector3 toPlayer = Player.mainRB.position - Enemy.mainRB.position;
+        toPlayer.y = 0;
+        Assert.True(Vector3.Angle(Enemy.mainTrans.forward, toPlayer) < 10);
+        HAD_Creature other = Object.Instantiate(DemoScene.enemyPrefab, new Vector3(0.5f, 0, 16), Quaternion.identity);
+        Frames(1);
+        Assert.True(move.movementEnemyAvoidance.x < -0.1f);
+    }
 }
