@@ -124,7 +124,7 @@ namespace UnityEngine
             else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
         }
 
-        static List<Collider> LiveColliders() => EngineHost.scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+        static List<Collider> LiveColliders() => EngineHost.scene.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToList();
 
         static bool Collides(Collider a, Collider b) => a.attachedRigidbody != b.attachedRigidbody && !ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer));
 
