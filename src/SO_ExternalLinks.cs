@@ -51,14 +51,11 @@ public class SO_ExternalLinks : ScriptableObject {
     #region RESET
 
     /// <summary>
-    /// Clears the links to the running scene's objects before a scene loads; cabAIGM stays until
-    /// the next scene's CAB_AIGM replaces it, since the player's death invokes Restart on it.
+    /// Clears the enemy list before a scene loads, since each enemy's Awake adds to it. The other
+    /// links stay until the next scene's Awake sets them again: the running scene still reads them
+    /// each frame, and the player's death invokes Restart on cabAIGM.
     /// </summary>
     public void Reset() {
-        player = null;
-        mainCam = null;
-        dragSYS = null;
-        inventorySYS = null;
         enemieS.Clear();
     }
 

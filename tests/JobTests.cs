@@ -302,14 +302,13 @@ public class JobTests
     }
 
     [Fact]
-    public void PlayerDeathResetsLinksAndRestartsTheScene()
+    public void PlayerDeathClearsEnemiesAndRestartsTheScene()
     {
         HAD_Creature first = Player;
         Player.TakeDamage(1000, 0, Vector3.zero);
         Assert.True(first.isDead);
-        Assert.Null(L.player);
         Assert.Empty(L.enemieS);
-        Frames(99);
+        Assert.DoesNotContain("Exception:", Console(() => Frames(99)));
         Assert.True(first.isDead);
         Frames(2);
         Assert.NotSame(first, Player);
