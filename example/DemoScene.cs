@@ -374,7 +374,7 @@ public static class DemoScene
     {
         ATB_Inventory inventory = go.AddComponent<ATB_Inventory>();
         inventory.itemType = type;
-        // The corner marker is the inventory's own transform, so a picked item finds its inventory.
+        // The corner marker is the inventory's own transform.
         inventory.cornerMarkerTrans = go.transform;
         Set(inventory, "inventoryWidth", width);
         Set(inventory, "inventoryHeight", height);

@@ -45,9 +45,9 @@ public class ATB_DragSYS : MonoBehaviour {
         currentDraggable = _draggable;
         storedParent = _draggable.mainTrans.parent;
         storedLocalPos = _draggable.mainTrans.localPosition;
-        // The parent is the inventory's corner marker, so this lookup finds a component only when
-        // the marker sits on the inventory object itself; otherwise it is null.
-        storedInventory = _draggable.mainTrans.parent.GetComponent<ATB_Inventory>();
+        // The parent is the inventory's corner marker, which sits on the inventory object itself or
+        // under it.
+        storedInventory = _draggable.mainTrans.parent.GetComponentInParent<ATB_Inventory>();
 
         // Detached and with its collider off, so the drop raycast hits the inventory behind it and
         // not the item.
@@ -132,8 +132,6 @@ public class ATB_DragSYS : MonoBehaviour {
         // Dropping an equipped item unequips it first, so the hand does not keep a thrown weapon.
         externalLinks.inventorySYS.OnItemDropCheckEquipped(currentDraggable);
 
-        // storedInventory must be set here; it is null when the item's parent had no inventory
-        // component.
         storedInventory.RemoveItem(currentDraggable);
 
         Release();

@@ -85,8 +85,10 @@ public class ATB_Inventory : MonoBehaviour {
         if (storedSlotItem != null && storedSlotItem != _item) {
             if (this.externalLinks.dragSYS.storedInventory.isSingleSlot) {
                 this.externalLinks.dragSYS.storedInventory.DropToSingleSlot(storedSlotItem);
-            } else {
-                this.externalLinks.dragSYS.storedInventory.AddItem(storedSlotItem);
+            } else if (!this.externalLinks.dragSYS.storedInventory.AddItem(storedSlotItem)) {
+                // The grid has no room for the old item, so the swap is undone.
+                this.singleSlot = storedSlotItem;
+                this.externalLinks.dragSYS.storedInventory.AddItem(_item);
             }
         }
     }

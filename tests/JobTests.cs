@@ -184,6 +184,10 @@ public class JobTests
         Drag(Cell(1, 0), Screen(Slot.transform.position));
         Assert.Same(shield, Slot.singleSlot);
         Assert.Same(sword, Grid.inventoryXY[1, 0]);
+        for (int i = 0; i < 36; i++) L.inventorySYS.CreateItem(DemoScene.potion);
+        Drag(Cell(1, 1), Screen(Slot.transform.position));
+        Assert.Same(shield, Slot.singleSlot);
+        Assert.Same(sword, Grid.inventoryXY[1, 2]);
     }
 
     [Fact]
@@ -201,6 +205,13 @@ public class JobTests
         Assert.False(sword.gameObject.activeSelf);
         Assert.Null(Grid.inventoryXY[0, 0]);
         Assert.True(sword.pickup.rb.linearVelocity.magnitude > 3);
+        GameObject corner = new GameObject("Corner");
+        corner.transform.SetParent(Grid.transform, false);
+        Grid.cornerMarkerTrans = corner.transform;
+        L.inventorySYS.CreateItem(DemoScene.potion);
+        Drag(Cell(0, 0), new Vector2(960, 1000));
+        Assert.Null(Grid.inventoryXY[0, 0]);
+        Assert.Null(L.dragSYS.currentDraggable);
     }
 
     [Fact]
