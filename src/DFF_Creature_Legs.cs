@@ -306,8 +306,8 @@ public class DFF_Creature_Legs: MonoBehaviour
 			// Sine part of gravity is the pull along the slope, pushed back by railForce.
 			float railMag = Mathf.Abs (gravity.y) * Mathf.Sin (angle * Mathf.Deg2Rad);			// ALTERNATIVE DOT PRODUCT (NORMAL X RIGHT)
 
-			// DIRECTION TO APPLY Sliding OFF WITH
-			Vector3 railDir = Vector3.Cross (rayHit.normal, Vector3.Cross (rayHit.normal, Vector3.up));
+			// DIRECTION AGAINST SLIDING OFF (UP THE SLOPE)
+			Vector3 railDir = Vector3.Cross (Vector3.Cross (rayHit.normal, Vector3.up), rayHit.normal);
 
 			// FINALIZED FORCE COMPENSATING GRAVITY WHEN WALKING ON SLOPE
 			Vector3 railForce = fullMass * railMag * Vector3.Scale (railDir, railAxisMultipliers);

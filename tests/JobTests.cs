@@ -75,6 +75,13 @@ public class JobTests
         Assert.Equal(0.2f, Player.mainRB.position.y, 1);
         Assert.Equal(new Vector3(1, 0, 0), Player.player.legs.groundVelocity);
         Assert.True(Player.mainRB.linearVelocity.x > 0.8f);
+        GameObject slope = new GameObject("Slope") { layer = DemoScene.GroundLayer };
+        slope.transform.position = Player.mainRB.position + new Vector3(0, 0, 4);
+        slope.transform.rotation = Quaternion.Euler(0, 0, 15);
+        slope.AddComponent<BoxCollider>().size = new Vector3(2, 0.1f, 2);
+        Player.mainRB.position = slope.transform.position;
+        Frames(10);
+        Assert.True(Player.mainRB.linearVelocity.x > 0);
     }
 
     [Fact]
