@@ -475,7 +475,7 @@ public class HAD_Creature : MonoBehaviour
                     blockTimningMultiplier = Mathf.Lerp(0, 1, playerAttack.GetBlockCharge());
                 }
 
-                FOX.Log($"BLOCK CHARGE: {blockTimningMultiplier:F2} | {playerAttack.GetBlockCharge():F2} ");
+                FOX.Log($"BLOCK CHARGE: {blockTimningMultiplier:F2} | {(isPlayer ? playerAttack.GetBlockCharge() : 1):F2} ");
                 SpendStamina(blocked * blockSO.blockStaminaCostMultiplier * blockTimningMultiplier);
                 anim.SetTrigger("BlockHit");
             }

@@ -301,7 +301,10 @@ public class JobTests
         Player.TakeDamage(25, 0, Vector3.zero);
         Assert.Equal(50, Player.hp);
         Assert.True(Player.anim.GetBool("BlockHit"));
-        Enemy.TakeDamage(10, 0, Vector3.zero);
+        Enemy.SetBlock(true);
+        Enemy.TakeDamage(30, 0, Vector3.zero);
+        Assert.Equal(40, Enemy.hp);
+        Assert.True(Enemy.anim.GetBool("BlockHit"));
         Assert.Equal(Color.white, DemoScene.texts.textDataFP.activeS.Last().text.color);
     }
 
