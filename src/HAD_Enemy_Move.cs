@@ -76,9 +76,6 @@ public class HAD_Enemy_Move : MonoBehaviour
         collisionCount = 0;
 
         enemyAvoidanceRange = Random.Range(enemyAvoidanceRangeMinMax.x, enemyAvoidanceRangeMinMax.y);
-        // Squared here, yet UpdateEnemyAvoidance compares it with unsquared distances, so the
-        // effective range is the square of the rolled value.
-        enemyAvoidanceRange *= enemyAvoidanceRange;
 
         moveRandomDirection = Vector3.zero;
         isMoveRandomStop = false;

@@ -160,6 +160,8 @@ public class RuleTests
     {
         HAD_Enemy_Move move = Enemy.enemyMove;
         move.moveRandomness = move.moveRandomStop = 0;
+        move.enemyAvoidanceRangeMinMax = new Vector2(1.5f, 1.5f);
+        move.Initialize();
         Player.mainRB.position = new Vector3(0, 0, 15);
         Frames(3);
         Assert.Equal(HAD_Enemy_Move.MoveState.Combat, move.moveState);
@@ -171,5 +173,8 @@ public class RuleTests
         HAD_Creature other = Object.Instantiate(DemoScene.enemyPrefab, new Vector3(0.5f, 0, 16), Quaternion.identity);
         Frames(1);
         Assert.True(move.movementEnemyAvoidance.x < -0.1f);
+        other.mainRB.position = Enemy.mainRB.position + new Vector3(1.8f, 0, 0);
+        Frames(1);
+        Assert.Equal(Vector3.zero, move.movementEnemyAvoidance);
     }
 }
