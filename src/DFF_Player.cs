@@ -76,15 +76,15 @@ public class DFF_Player : MonoBehaviour
 	{
 		isHitEffectOn = true;
 
+		float power = Random.Range (0f, 1f);
+		// Random split of alpha between the first two renderers, summing to 1; this assumes at
+		// least two entries in hitEffectPowerS.
+		hitEffectPowerS [0] = power;
+		hitEffectPowerS [1] = 1 - power;
+
 		// TRANSPARENCY A DIFFERENT CURVE EFFECT
 		for (int t = 0; t < hitEffectRendS.Length; t++)
 		{
-			float power = Random.Range (0f, 1f);
-			// Random split of alpha between the first two renderers, summing to 1; this assumes at
-			// least two entries in hitEffectPowerS.
-			hitEffectPowerS [0] = power;
-			hitEffectPowerS [1] = 1 - power;
-
 			Color color = hitEffectRendS [t].color;
 			color.a = hitEffectPowerS [t];
 			hitEffectRendS [t].color = color;
