@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UIElements;
-using System.Linq;
 
 /// <summary>
 /// Generic pool of MonoBehaviour instances; activeS holds what was handed out, inactiveS holds what

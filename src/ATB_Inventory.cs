@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
-using System;
 
 [System.Serializable]
 public class ATB_Inventory : MonoBehaviour {

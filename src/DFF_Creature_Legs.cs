@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.Animations;
 
 /// <summary>
 /// Physics movement for a creature, run as a small state machine of delegates in FixedUpdate.

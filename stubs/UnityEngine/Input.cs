@@ -166,9 +166,6 @@ namespace UnityEngine.Events
     }
 }
 
-namespace UnityEngine.UIElements { static class Namespace { } }
-namespace UnityEngine.Animations { static class Namespace { } }
-
 namespace TMPro
 {
     public class TextMeshPro : UnityEngine.Component
