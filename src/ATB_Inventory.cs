@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.InputSystem;
 
 [System.Serializable]
 public class ATB_Inventory : MonoBehaviour {
@@ -103,11 +102,7 @@ public class ATB_Inventory : MonoBehaviour {
             return;
         }
 
-        Vector2 mousePos = externalLinks.mainCam.ScreenToWorldPoint(Mouse.current.position.ReadValue());
-
-
-
-        Vector2 localInvPos = (Vector2)this.cornerMarkerTrans.InverseTransformPoint(_pos); // Get inv local pos
+        Vector2 localInvPos = this.cornerMarkerTrans.InverseTransformPoint(_pos); // Get inv local pos
 
         // Grid rows grow downward from the corner marker, so local y is flipped.
         localInvPos.y *= -1;

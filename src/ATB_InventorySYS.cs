@@ -193,11 +193,8 @@ public class ATB_InventorySYS : MonoBehaviour
     }
 
     public void OnItemDropCheckEquipped(ATB_Draggable _draggable) {
-
-        ref ATB_Draggable currentDraggable = ref mainHand;
-
         // Calling Equip on the equipped item unequips it, which resets the weapon to unarmed.
-        if (_draggable == currentDraggable) {
+        if (_draggable == mainHand) {
             Equip(_draggable);
         }
     }

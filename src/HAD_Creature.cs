@@ -237,7 +237,7 @@ public class HAD_Creature : MonoBehaviour
         SO_ItemTemplate attackSO = GetWeaponSO();
 
         HAD_Creature targetClosest = null;
-        float targetScore = 00;
+        float targetScore = 0;
 
         float distanceLimitSquared = attackSO.attackDistanceMax * attackSO.attackDistanceMax;
         Vector3 attakerPos = mainRB.transform.position;
@@ -453,7 +453,7 @@ public class HAD_Creature : MonoBehaviour
             isVelocityChangeIgnoreNext = true;
             velocityChangeIgnoreTimeStart = Time.time;
 
-            mainRB.AddForce((1 * keepForce) * _attackDireciton, ForceMode.Impulse);
+            mainRB.AddForce(keepForce * _attackDireciton, ForceMode.Impulse);
         }
 
         if (isBlock)

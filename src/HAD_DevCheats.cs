@@ -51,16 +51,14 @@ public class HAD_DevCheats : MonoBehaviour
         if (Keyboard.current.f5Key.wasPressedThisFrame)
         {
             // Always index 0, so only the first prefab in enemyPrefabs is spawned.
-            int rndID = 0;
             Transform playerT = externalLinks.player.mainRB.transform;
-            Instantiate(enemyPrefabs[rndID], playerT.position + (playerT.forward * spawnDistance), Quaternion.identity);
+            Instantiate(enemyPrefabs[0], playerT.position + (playerT.forward * spawnDistance), Quaternion.identity);
         }
 
         if (Keyboard.current.f6Key.wasPressedThisFrame)
         {
-            int rndID = 0;
             Transform playerT = externalLinks.player.mainRB.transform;
-            Instantiate(enemyPrefabs[rndID], playerT.position + (playerT.up * spawnHeight), Quaternion.identity);
+            Instantiate(enemyPrefabs[0], playerT.position + (playerT.up * spawnHeight), Quaternion.identity);
         }
 
         if (Keyboard.current.f11Key.isPressed)

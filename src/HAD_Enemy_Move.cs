@@ -101,7 +101,7 @@ public class HAD_Enemy_Move : MonoBehaviour
         {
             // Approach ramps from 0 to full speed over the first unit beyond the max fight
             // distance.
-            moveMain = Mathf.Clamp01((toEnemyDistance - fightDistanceMinMax.y) * 1);
+            moveMain = Mathf.Clamp01(toEnemyDistance - fightDistanceMinMax.y);
         }
         else if (toEnemyDistance < fightDistanceMinMax.x)
         {
@@ -313,9 +313,6 @@ public class HAD_Enemy_Move : MonoBehaviour
             if (Random.value < moveRandomStop)
             {
                 isMoveRandomStop = true;
-                // The stop lasts one cooldown like any other choice; adding 0 leaves the time
-                // unchanged.
-                moveTypeChangeTime += 0f;
             }
         }
 
