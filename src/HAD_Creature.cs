@@ -101,11 +101,11 @@ public class HAD_Creature : MonoBehaviour
     /// </summary>
     public bool AttackInput()
     {
-        SO_ItemTemplate iTSO = GetWeaponSO();
+        SO_ItemTemplate weaponSO = GetWeaponSO();
 
         // Stamina only gates the attack when the weapon marks it mandatory; otherwise a
         // low-stamina attack still goes through and stamina clamps at 0.
-        if (iTSO.isAttackStaminaMandatory && stamina < iTSO.attackStaminaCost)
+        if (weaponSO.isAttackStaminaMandatory && stamina < weaponSO.attackStaminaCost)
         {
             return false;
         }
@@ -207,25 +207,25 @@ public class HAD_Creature : MonoBehaviour
 
     public SO_ItemTemplate GetWeaponSO()
     {
-        SO_ItemTemplate iTSO;
+        SO_ItemTemplate weaponSO;
 
         if (isPlayer)
         {
             if (player.inventorySYS.mainHand != null)
             {
-                iTSO = player.inventorySYS.mainHand.itemSO;
+                weaponSO = player.inventorySYS.mainHand.itemSO;
             }
             else
             {
-                iTSO = player.inventorySYS.unarmedSO;
+                weaponSO = player.inventorySYS.unarmedSO;
             }
         }
         else
         {
-            iTSO = attackSO;
+            weaponSO = attackSO;
         }
 
-        return iTSO;
+        return weaponSO;
     }
 
     /// <summary>
@@ -234,16 +234,16 @@ public class HAD_Creature : MonoBehaviour
     /// </summary>
     public void Attack(HAD_SO_AnimEventData _animationEventData = null)
     {
-        SO_ItemTemplate attackSO = GetWeaponSO();
+        SO_ItemTemplate weaponSO = GetWeaponSO();
 
         HAD_Creature targetClosest = null;
         float targetScore = 0;
 
-        float distanceLimitSquared = attackSO.attackDistanceMax * attackSO.attackDistanceMax;
-        Vector3 attakerPos = mainRB.transform.position;
-        Vector3 attakerForward = mainRB.transform.rotation * Vector3.forward;
+        float distanceLimitSquared = weaponSO.attackDistanceMax * weaponSO.attackDistanceMax;
+        Vector3 attackerPos = mainRB.transform.position;
+        Vector3 attackerForward = mainRB.transform.rotation * Vector3.forward;
         // Flattened to the ground plane so height differences do not change the angle test.
-        attakerForward.y = 0;
+        attackerForward.y = 0;
         float staminaDamageMultiplier = 1;
         if (isPlayer)
         {
@@ -257,7 +257,7 @@ public class HAD_Creature : MonoBehaviour
             staminaUsageMultiplier = Mathf.Lerp(1, 0.5f, playerAttack.GetAttackCharge());
         }
 
-        SpendStamina(attackSO.attackStaminaCost * staminaUsageMultiplier);
+        SpendStamina(weaponSO.attackStaminaCost * staminaUsageMultiplier);
 
         if (isPlayer)
         {
@@ -279,17 +279,17 @@ public class HAD_Creature : MonoBehaviour
                 continue;
             }
 
-            Vector3 attackToTarget = (targetS[i].mainRB.transform.position - attakerPos);
+            Vector3 attackToTarget = (targetS[i].mainRB.transform.position - attackerPos);
             attackToTarget.y = 0;
             float distanceSquared = attackToTarget.sqrMagnitude;
 
             if (distanceSquared < distanceLimitSquared)
             {
-                float angle = Vector3.Angle(attakerForward, attackToTarget);
+                float angle = Vector3.Angle(attackerForward, attackToTarget);
 
-                if (angle < attackSO.attackAngleMax)
+                if (angle < weaponSO.attackAngleMax)
                 {
-                    float angleT = 1 - (angle / attackSO.attackAngleMax);
+                    float angleT = 1 - (angle / weaponSO.attackAngleMax);
                     // Score favours close and centred targets, e.g. at half the max squared
                     // distance and half the max angle: 0.5 * 0.25 = 0.125. Any target inside the
                     // cone scores above 0, so the start value of 0 acts as "none yet".
@@ -319,8 +319,8 @@ public class HAD_Creature : MonoBehaviour
             // The animation event gives a local direction; with no event it is zero and the hit
             // pushes nothing.
             Vector3 directionWorld = (mainRB.transform.rotation * direction).normalized;
-            float damageTotal = attackSO.attackDamage * staminaDamageMultiplier;
-            targetClosest.TakeDamage(damageTotal, attackSO.attackForceMultiplier, directionWorld);
+            float damageTotal = weaponSO.attackDamage * staminaDamageMultiplier;
+            targetClosest.TakeDamage(damageTotal, weaponSO.attackForceMultiplier, directionWorld);
         }
 
         // targetS is reused across calls and must be empty before the next attack.
@@ -434,7 +434,7 @@ public class HAD_Creature : MonoBehaviour
         }
     }
 
-    public void TakeDamage(float _damage, float _forceMultiplier, Vector3 _attackDireciton, bool _isBlockable = true)
+    public void TakeDamage(float _damage, float _forceMultiplier, Vector3 _attackDirection, bool _isBlockable = true)
     {
         if (isDead)
         {
@@ -453,7 +453,7 @@ public class HAD_Creature : MonoBehaviour
             isVelocityChangeIgnoreNext = true;
             velocityChangeIgnoreTimeStart = Time.time;
 
-            mainRB.AddForce(keepForce * _attackDireciton, ForceMode.Impulse);
+            mainRB.AddForce(keepForce * _attackDirection, ForceMode.Impulse);
         }
 
         if (isBlock)
@@ -466,17 +466,17 @@ public class HAD_Creature : MonoBehaviour
                 blocked = Mathf.Min(stamina / blockSO.blockStaminaCostMultiplier, blocked);
                 damageTotal -= blocked;
 
-                float blockTimningMultiplier = 1;
+                float blockTimingMultiplier = 1;
 
                 if (isPlayer)
                 {
                     // For the player, block charge scales the stamina paid, so charge 0 blocks at
                     // no stamina cost.
-                    blockTimningMultiplier = Mathf.Lerp(0, 1, playerAttack.GetBlockCharge());
+                    blockTimingMultiplier = Mathf.Lerp(0, 1, playerAttack.GetBlockCharge());
                 }
 
-                FOX.Log($"BLOCK CHARGE: {blockTimningMultiplier:F2} | {(isPlayer ? playerAttack.GetBlockCharge() : 1):F2} ");
-                SpendStamina(blocked * blockSO.blockStaminaCostMultiplier * blockTimningMultiplier);
+                FOX.Log($"BLOCK CHARGE: {blockTimingMultiplier:F2} | {(isPlayer ? playerAttack.GetBlockCharge() : 1):F2} ");
+                SpendStamina(blocked * blockSO.blockStaminaCostMultiplier * blockTimingMultiplier);
                 anim.SetTrigger("BlockHit");
             }
         }

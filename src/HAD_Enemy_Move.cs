@@ -84,36 +84,36 @@ public class HAD_Enemy_Move : MonoBehaviour
 
     private void MoveStateCombat()
     {
-        //ENEMY
-        Vector3 toEnemy = externalLinks.player.mainRB.transform.position - rb.transform.position;
-        Vector3 toEnemyXZ = toEnemy;
-        toEnemyXZ.y = 0;
-        toEnemyXZ.Normalize();
-        float toEnemyDistance = toEnemy.magnitude;
+        //PLAYER
+        Vector3 toPlayer = externalLinks.player.mainRB.transform.position - rb.transform.position;
+        Vector3 toPlayerXZ = toPlayer;
+        toPlayerXZ.y = 0;
+        toPlayerXZ.Normalize();
+        float toPlayerDistance = toPlayer.magnitude;
         // Only applies near the player: at distance 0 the full half height difference tilts the
         // look, at 2 or more none.
-        float heightDifferenceBonus = (1 - Mathf.Clamp01(toEnemyDistance * 0.5f)) * ((externalLinks.player.height - creature.height) * 0.5f); //apply is distance is close
-        rb.rotation = Quaternion.Lerp(rb.rotation, Quaternion.LookRotation(toEnemyXZ + (Vector3.up * heightDifferenceBonus)), rotationLerp * Time.deltaTime);
+        float heightDifferenceBonus = (1 - Mathf.Clamp01(toPlayerDistance * 0.5f)) * ((externalLinks.player.height - creature.height) * 0.5f);
+        rb.rotation = Quaternion.Lerp(rb.rotation, Quaternion.LookRotation(toPlayerXZ + (Vector3.up * heightDifferenceBonus)), rotationLerp * Time.deltaTime);
 
         float moveMain = 1;
 
-        if (toEnemyDistance > fightDistanceMinMax.y)
+        if (toPlayerDistance > fightDistanceMinMax.y)
         {
             // Approach ramps from 0 to full speed over the first unit beyond the max fight
             // distance.
-            moveMain = Mathf.Clamp01(toEnemyDistance - fightDistanceMinMax.y);
+            moveMain = Mathf.Clamp01(toPlayerDistance - fightDistanceMinMax.y);
         }
-        else if (toEnemyDistance < fightDistanceMinMax.x)
+        else if (toPlayerDistance < fightDistanceMinMax.x)
         {
             // Backs off proportionally when too close, e.g. min 2 at distance 1 gives -0.5.
-            moveMain = Mathf.Clamp01((fightDistanceMinMax.x - toEnemyDistance) / (fightDistanceMinMax.x)) * -1;
+            moveMain = Mathf.Clamp01((fightDistanceMinMax.x - toPlayerDistance) / (fightDistanceMinMax.x)) * -1;
         }
         else
         {
             moveMain = 0;
         }
 
-        movementStick = toEnemyXZ * moveMain;
+        movementStick = toPlayerXZ * moveMain;
 
 
 
@@ -133,7 +133,7 @@ public class HAD_Enemy_Move : MonoBehaviour
         smoothedMovementStick = Vector3.Slerp(smoothedMovementStick, movementStick, lerpT);
         anim.SetFloat("Speed", smoothedMovementStick.magnitude * moveAnimationSpeedMultiplier * externalLinks.enemyAnimationSpeedMultiplier);
 
-        if (toEnemyDistance < creature.attackSO.attackDistanceMax)
+        if (toPlayerDistance < creature.attackSO.attackDistanceMax)
         {
             attackTimer -= Time.deltaTime;
 
@@ -143,7 +143,7 @@ public class HAD_Enemy_Move : MonoBehaviour
                 attackTimer = Random.Range(attackTimerMinMax.x, attackTimerMinMax.y);
             }
         }
-        else if (toEnemyDistance > moveAggroDistanceExit)
+        else if (toPlayerDistance > moveAggroDistanceExit)
         {
             moveState = moveStateStored;
             isMoveEnemyAvoidanceActive = false;
@@ -172,9 +172,9 @@ public class HAD_Enemy_Move : MonoBehaviour
         smoothedMovementStick = Vector3.Slerp(smoothedMovementStick, movementStick, lerpT);
         anim.SetFloat("Speed", smoothedMovementStick.magnitude * moveAnimationSpeedMultiplier * externalLinks.enemyAnimationSpeedMultiplier);
 
-        float toEnemyDistance = (externalLinks.player.mainRB.transform.position - rb.transform.position).magnitude;
+        float toPlayerDistance = (externalLinks.player.mainRB.transform.position - rb.transform.position).magnitude;
 
-        if (toEnemyDistance < moveAggroDistanceEnter)
+        if (toPlayerDistance < moveAggroDistanceEnter)
         {
             // Stores the state to return to once the player leaves the exit distance.
             moveStateStored = moveState;
@@ -185,10 +185,10 @@ public class HAD_Enemy_Move : MonoBehaviour
 
     private void MoveStateOff()
     {
-        float toEnemyDistance = (externalLinks.player.mainRB.transform.position - rb.transform.position).magnitude;
+        float toPlayerDistance = (externalLinks.player.mainRB.transform.position - rb.transform.position).magnitude;
 
         // Off enemies wake into the stored state once the player is close enough.
-        if (toEnemyDistance < externalLinks.enemyMoveStateActivationDistance)
+        if (toPlayerDistance < externalLinks.enemyMoveStateActivationDistance)
         {
             moveState = moveStateStored;
         }
