@@ -211,7 +211,7 @@ public class ATB_Inventory : MonoBehaviour {
     public void RemoveItem(ATB_Draggable _item) {
         // Single-slot inventories have no grid, so removal does nothing there.
         if (inventoryXY == null) {
-            return; // Inventory dlosent exist
+            return; // Inventory doesn't exist
         }
         for (int y = 0; y < this.inventoryHeight; y++) {
             for (int x = 0; x < this.inventoryWidth; x++) {

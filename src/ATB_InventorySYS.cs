@@ -24,7 +24,7 @@ public class ATB_InventorySYS : MonoBehaviour
     [Header("LINKS")]
     public SO_ExternalLinks externalLinks;
 
-    [Header("CREATE ITEMS TO INTENTORY")]
+    [Header("CREATE ITEMS TO INVENTORY")]
     public SO_ItemTemplate[] createItemS;
 
 

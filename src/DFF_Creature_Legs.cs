@@ -26,7 +26,7 @@ public class DFF_Creature_Legs: MonoBehaviour
 	public float staminaReducedMoveLerp;			// NOT USED HERE AS WELL
 	public AnimationCurve staminaReducedMoveCurve;
 
-	// OTHER OPNTIONS FOR REDUCED MOVEMENT
+	// OTHER OPTIONS FOR REDUCED MOVEMENT
 	public AnimationCurve staminaReducedAnimSpeedCurve;
 	public AnimationCurve staminaReducedDamageCurve;
 
@@ -254,7 +254,7 @@ public class DFF_Creature_Legs: MonoBehaviour
 			}
 
 
-			// CHECK OF DIFFERENCE IS TOO BIG (MORE THAN ZERO APPARENTLY)
+			// CHECK IF DIFFERENCE IS TOO BIG (MORE THAN ZERO APPARENTLY)
 			if (heightDif > 0)
 			{
 				// GRAVITY EFFECT IF IT'S NOT PERPENDICULAR VS THE GROUND
